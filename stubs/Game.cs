@@ -25,4 +25,4 @@ public class ZNetScene:MonoBehaviour{public static ZNetScene instance;private vo
 public class Game:MonoBehaviour{public static Game instance;private void Awake()=>instance=this;}
 public class Chat:MonoBehaviour{public static Chat instance;public bool m_typing;private void Awake()=>instance=this;public bool HasFocus()=>m_typing;}
 public class Console:MonoBehaviour{public static bool m_visible;public static bool IsVisible()=>m_visible;}
-public static class Version{public static string GetVersionString(bool extended=false)=>"stand-in";}
+public static class Version{public static string GetVersionString(bool extended)=>"stand-in";}
