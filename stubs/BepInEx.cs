@@ -42,7 +42,7 @@ namespace BepInEx.Configuration
             if(System.IO.File.Exists(path))foreach(string line in System.IO.File.ReadAllLines(path).Select(l=>l.Trim()))
             {
                 if(line.StartsWith('[')&&line.EndsWith(']'))section=line[1..^1];
-                else if(!line.StartsWith('#')&&line.Contains('='))read[section+"."+line[..line.IndexOf('=')].Trim()]=line[(line.IndexOf('=')+1)..].Trim();
+                else if(!line.StartsWith('#')&&line.Split('=',2) is [string key,string value])read[section+"."+key.Trim()]=value.Trim();
             }
         }
         public ConfigEntry<T> Bind<T>(string section,string key,T defaultValue,string description)=>Bind(section,key,defaultValue,new ConfigDescription(description));
