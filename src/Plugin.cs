@@ -56,7 +56,7 @@ public sealed class Plugin:BaseUnityPlugin
             // canvas gives min(1, 968/760, 468/550) = 0.85.
             var size=((RectTransform)uiRoot.transform).rect.size;
             if(size.x>32&&size.y>32)
-                panel!.transform.localScale=Vector3.one*Mathf.Min(1,Mathf.Min((size.x-32)/760f,(size.y-32)/550f));
+                panel.transform.localScale=Vector3.one*Mathf.Min(1,Mathf.Min((size.x-32)/760f,(size.y-32)/550f));
         }
         catch(System.Exception exception)
         {
@@ -81,8 +81,8 @@ public sealed class Plugin:BaseUnityPlugin
         status=Label("",30,-345,700,76,17);
         // Each button captures its own copy of the preset value. The casts from 0 to 2 follow the
         // enum's declaration order. Setting dirty makes the next scan apply the choice.
-        choices=new Button[3];for(int i=0;i<3;i++){Preset selected=(Preset)i;choices[i]=Button(panel!,selected.ToString(),30+i*235,-430,220,40,()=>{preset!.Value=selected;Config.Save();dirty=true;report=selected+" selected · enter a world to apply";});}
-        Button(panel!,"Close",550,-490,180,38,()=>open=false);
+        choices=new Button[3];for(int i=0;i<3;i++){Preset selected=(Preset)i;choices[i]=Button(panel,selected.ToString(),30+i*235,-430,220,40,()=>{preset!.Value=selected;Config.Save();dirty=true;report=selected+" selected · enter a world to apply";});}
+        Button(panel,"Close",550,-490,180,38,()=>open=false);
         footer=Label("",30,-497,500,30,17);
         // Pause menus change the game themselves. Keep the fallback opener on the title/options background only.
         menuButton=Button(uiRoot,"Viking Meals",24,-76,200,42,()=>open=true).gameObject;
@@ -176,7 +176,7 @@ public sealed class Plugin:BaseUnityPlugin
         }
         foreach(var feast in feasts)
         {
-            if(!feastOriginals.TryGetValue(feast,out var old))feastOriginals.Add(feast,old=feast!.m_resources.Select(r=>r.m_amount).ToArray());
+            if(!feastOriginals.TryGetValue(feast,out var old))feastOriginals.Add(feast,old=feast.m_resources.Select(r=>r.m_amount).ToArray());
             if(old.Length!=feast.m_resources.Length)continue;
             for(int i=0;i<old.Length;i++)
             {
