@@ -30,15 +30,14 @@ namespace Jotunn.Managers
     {
         public static GUIManager Instance{get;}=new();
         public static bool InputBlocked{get;private set;}
-        public Font AveriaSerif{get;}=new(){name="AveriaSerifLibre-Bold"};
+        public Font AveriaSerif{get;}=new();
         /// <summary>A dedicated server is started with -batchmode and has no interface.</summary>
         public static bool IsHeadless()=>System.Environment.GetCommandLineArgs().Contains("-batchmode");
         public static void BlockInput(bool block)=>InputBlocked=block;
         public GameObject CreateWoodpanel(Transform parent,Vector2 anchorMin,Vector2 anchorMax,Vector2 position,float width,float height,bool draggable)=>Make("Woodpanel",parent,width,height);
         public GameObject CreateText(string text,Transform parent,Vector2 anchorMin,Vector2 anchorMax,Vector2 position,Font font,int fontSize,Color color,bool outline,Color outlineColor,float width,float height,bool addContentSizeFitter)
         {
-            GameObject go=Make("Text",parent,width,height);Text label=go.AddComponent<Text>();
-            label.text=text;label.font=font;label.fontSize=fontSize;label.color=color;return go;
+            GameObject go=Make("Text",parent,width,height);go.AddComponent<Text>().text=text;return go;
         }
         public GameObject CreateButton(string text,Transform parent,Vector2 anchorMin,Vector2 anchorMax,Vector2 position,float width,float height)
         {

@@ -88,6 +88,6 @@ namespace UnityEngine.UI
 {
     public sealed class CanvasScaler:Component{public enum ScaleMode{ScaleWithScreenSize}public ScaleMode uiScaleMode;public Vector2 referenceResolution;public float matchWidthOrHeight;}
     public sealed class GraphicRaycaster:Component{}
-    public sealed class Text:Component{public string text="";public Font font;public int fontSize;public Color color;public TextAnchor alignment;public bool supportRichText=true,raycastTarget=true;}
+    public sealed class Text:Component{public string text="";public TextAnchor alignment;public bool supportRichText=true,raycastTarget=true;}
     public sealed class Button:Component{public bool interactable=true;public readonly Events.UnityEvent onClick=new();}
 }
